@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using TrueSuite.TBAUtilities;
 using TrueSuite.SharedResources;
 using NLog;
-using TrueSuite.FPR.ENRL;
 
 
 

@@ -117,6 +117,7 @@ namespace TrueSuite.FPR
                     // ShowDialog blocks inside OnStartup until the shell closes, so OnStartup does
                     // not return while it is open.
                     AppShell.ShowDialog();
+                    CloseApp();
                 }
                 else
                 {

@@ -8,7 +8,6 @@ using TrueSuite.OAE.Stub;
 using TrueSuite.TBAUtilities;
 using NLog;
 using TrueSuite.ENRL;
-using TrueSuite.FPR.ENRL;
 
 
 namespace TrueSuite.FPR

@@ -274,9 +274,10 @@ namespace TrueSuite.FPR
             {
                 Invoke(new NoArgDelegate(view.ShowEnrollmentSuccessful));
                 Invoke(new OneArgDelegate(view.ShowSuccessPanelMessage), Mui.GetString(395));
+                Invoke(new NoArgDelegate(view.ShowGoBtn));
 
                 m_bInEnrollment = false;
-                ApplicationController.Current.IsEnrolled = true;
+                ApplicationController.Current.EnrolledUser = true;
 
                 // Only in navigation mode is the success feedback cleared, one second later, by a
                 // timer.

@@ -2,6 +2,24 @@ namespace TrueSuite.FPR
 {
     public class Finger
     {
+        /// <summary>
+        /// Finger types in the order HandControl gives them to Finger1..Finger10, so FingerN
+        /// carries N.
+        /// </summary>
+        public enum FingerTypes
+        {
+            LeftIndex = 1,
+            LeftLittle,
+            LeftMiddle,
+            LeftRing,
+            LeftThumb,
+            RightIndex,
+            RightLittle,
+            RightMiddle,
+            RightRing,
+            RightThumb
+        }
+
         private FingerType fingerType;
         private bool IsEnrolled;
 
