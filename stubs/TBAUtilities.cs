@@ -46,11 +46,6 @@ namespace TrueSuite.TBAUtilities
             return m_Strings.TryGetValue(key, out strText) ? strText : "";
         }
 
-        internal static bool HasKey(string key)
-        {
-            return m_Strings.ContainsKey(key);
-        }
-
         public static string GetString(int id)
         {
             return Lookup(id.ToString());
@@ -89,9 +84,10 @@ namespace TrueSuite.TBAUtilities
         /// </summary>
         public static void LoadStrings(FrameworkElement root)
         {
-            if (root.Name != "" && Mui.HasKey(root.Name))
+            string strText = Mui.Lookup(root.Name);
+            if (strText != "")
             {
-                Mui.SetText(root, Mui.Lookup(root.Name));
+                Mui.SetText(root, strText);
             }
             foreach (object child in LogicalTreeHelper.GetChildren(root))
             {
