@@ -11,7 +11,7 @@ namespace TrueSuite.ENRL
     {
         /// <summary>
         /// Result codes: 4 good swipe, 5 bad swipe, 3 duplicate, 2 more swipes needed,
-        /// 1 completed, 0, 8 and -1 failed, 6 sensor unplugged, 7 sensor not found.
+        /// 1 completed, 0 failed or aborted, 8 and -1 failed, 6 sensor unplugged, 7 sensor not found.
         /// </summary>
         public delegate void EnrollmentUpdateDelegate(int resultCode, string description, int customData, string customText);
         public event EnrollmentUpdateDelegate EnrollmentUpdateEvent;
@@ -63,20 +63,25 @@ namespace TrueSuite.ENRL
         }
 
         /// <summary>
-        /// Ends a running session; its caller asked for it, so nothing is raised.
+        /// Ends a running session at its caller's request, and reports it as failed (0).
         /// </summary>
         public void AbortEnrollment()
         {
-            lock (m_lock)
-            {
-                EndSession();
-            }
+            EndSession(0);
         }
 
         /// <summary>
-        /// Ends a running session because the sensor went away, and reports it as failed.
+        /// Ends a running session because the sensor went away, and reports it as failed (-1).
         /// </summary>
         internal void FailSession()
+        {
+            EndSession(-1);
+        }
+
+        /// <summary>
+        /// Ends a running session and raises resultCode outside the lock; with none running, raises nothing.
+        /// </summary>
+        private void EndSession(int resultCode)
         {
             bool bRunning;
             lock (m_lock)
@@ -85,7 +90,7 @@ namespace TrueSuite.ENRL
             }
             if (bRunning)
             {
-                Raise(-1);
+                Raise(resultCode);
             }
         }
 
