@@ -67,7 +67,7 @@ namespace TrueSuite.ENRL
         /// </summary>
         public void AbortEnrollment()
         {
-            EndSession(0);
+            EndSessionAndReport(0);
         }
 
         /// <summary>
@@ -75,13 +75,13 @@ namespace TrueSuite.ENRL
         /// </summary>
         internal void FailSession()
         {
-            EndSession(-1);
+            EndSessionAndReport(-1);
         }
 
         /// <summary>
         /// Ends a running session and raises resultCode outside the lock; with none running, raises nothing.
         /// </summary>
-        private void EndSession(int resultCode)
+        private void EndSessionAndReport(int resultCode)
         {
             bool bRunning;
             lock (m_lock)
