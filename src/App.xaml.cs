@@ -53,8 +53,9 @@ namespace TrueSuite.FPR
         {
             // Throws if the TrueSuite key is missing; a missing LanguageID value falls back to
             // English.
-            RegistryKey rKey = Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("TrueSuite");
+            RegistryKey rKey = Registry.LocalMachine.OpenSubKey("Software\\TrueSuite");
             int nLanguageID = (int)rKey.GetValue("LanguageID", (Int32)TrueSuiteStatusCode.AES_HOSTAPI_LANGID_ENGLISH);
+            rKey.Close();
             string strUICulture = "";
             switch (nLanguageID)
             {
@@ -107,7 +108,10 @@ namespace TrueSuite.FPR
 
                     // Verification and firmware checks run before the shell is created; the shell
                     // is never shown if verification is refused.
-                    ApplicationShellDialogThreadForWin7();
+                    if (!ApplicationShellDialogThreadForWin7())
+                    {
+                        return;
+                    }
 
                     AppShell = new ApplicationShell();
                     this.MainWindow = AppShell;
@@ -124,8 +128,11 @@ namespace TrueSuite.FPR
                     Shutdown(0);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // An abandoned mutex is still acquired by the wait; OnExit releases it.
+                bIsMutexAcquired |= ex is AbandonedMutexException;
+                CloseApp();
             }
         }
 
@@ -146,21 +153,20 @@ namespace TrueSuite.FPR
             {
                 try
                 {
-                    RegistryKey rKey = Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Microsoft\\MediaPlayer\\PlayerUpgrade");
+                    RegistryKey rKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\MediaPlayer\\PlayerUpgrade");
                     string ver = (string)rKey.GetValue("PlayerVersion");
+                    rKey.Close();
                     if (ver != null)
                     {
                         int iIndex = 0;
                         //First Find out version format: "10, 0, 0" or 10.0, 0
                         iIndex = ver.IndexOf(',');
-                        // IndexOf returns -1 when there is no comma, which passes this test and
-                        // reaches Substring with -1, throwing; the catch then falls through to
-                        // return true.
-                        if (iIndex == 0 || iIndex > (ver.Length - 1))
+                        // IndexOf returns -1 when there is no comma, so the dot format is tried next.
+                        if (iIndex <= 0 || iIndex > (ver.Length - 1))
                         {
                             //Second .format
                             iIndex = ver.IndexOf('.');
-                            if (iIndex == 0 || iIndex > (ver.Length - 1))
+                            if (iIndex <= 0 || iIndex > (ver.Length - 1))
                             {
                                 return false;
                             }
@@ -203,7 +209,7 @@ namespace TrueSuite.FPR
             Shutdown(0);
         }
 
-        private void ApplicationShellDialogThreadForWin7()
+        private bool ApplicationShellDialogThreadForWin7()
         {
             // Queued at Loaded priority so the splash screen closes only after the dispatcher has
             // processed pending work.
@@ -217,10 +223,10 @@ namespace TrueSuite.FPR
             {
                 if (!ApplicationController.Current.PopupVerifyWnd())
                 {
-                    // Refusing verification shuts down; the return keeps the sensor checks from
-                    // running.
+                    // Refusing verification shuts down; returning false keeps the sensor checks
+                    // from running and the shell from being created.
                     CloseApp();
-                    return;
+                    return false;
 
                 }
             }
@@ -274,6 +280,7 @@ namespace TrueSuite.FPR
                     }
                 }
             }
+            return true;
         }
 
         protected override void OnExit(ExitEventArgs e)

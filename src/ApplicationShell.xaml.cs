@@ -659,14 +659,19 @@ namespace TrueSuite.FPR
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new DoLockApp(LockApp));
                 }
 
-                // Any exception above skips these two lines and leaves the timer stopped with the
-                // lock status set.
+                // Any exception above skips these two lines; the catch runs them instead, so the
+                // lock stays armed.
                 AutoLock.m_settings.IsLockAppStatus = false;
                 AutoLock.RestartTimer();
             }
             catch (Exception ex)
             {
-
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Error("Exception Occured in LockOffTimer_Event(): " + ex.Message);
+                }
+                AutoLock.m_settings.IsLockAppStatus = false;
+                AutoLock.RestartTimer();
             }
             finally
             {
@@ -779,7 +784,15 @@ namespace TrueSuite.FPR
             }
             catch (Exception e)
             {
-
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Error("Exception Occured in LockApp(): " + e.Message);
+                }
+                // A failure while hidden is a failed verification: the shell closes, as above.
+                if (Visibility != Visibility.Visible)
+                {
+                    Close();
+                }
             }
             finally
             {
@@ -812,8 +825,8 @@ namespace TrueSuite.FPR
         {
             // Any enrollment still in progress is aborted once the window has closed.
             controller.AbortEnrollment();
-            if (!bIsInMainFrame)
-                throw new Exception("JohnDoe");
+            if (!bIsInMainFrame && m_objLogger != null)
+                m_objLogger.Trace("Closed before the main frame was launched");
         }
 
         private void MouseLeftButtonDown_Event(object sender, MouseButtonEventArgs e)

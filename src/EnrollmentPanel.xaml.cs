@@ -566,7 +566,7 @@ namespace TrueSuite.FPR
                 Hand.Finger7.MouseEnter -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger7MouseOver());
                 Hand.Finger8.MouseEnter -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger8MouseOver());
                 Hand.Finger9.MouseEnter -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger9MouseOver());
-                Hand.Finger10.MouseEnter -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger10MouseLeave());
+                Hand.Finger10.MouseEnter -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger10MouseOver());
                 // Reset user feed back to previous text if mouse is not there
                 Hand.Finger1.MouseLeave -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger1MouseLeave());
                 Hand.Finger2.MouseLeave -= new System.Windows.Input.MouseEventHandler((System.Object e, System.Windows.Input.MouseEventArgs i) => Finger2MouseLeave());

@@ -450,14 +450,15 @@ namespace TrueSuite.FPR
 
             try
             {
-                // Each call subscribes EnrollmentCancelHadler and EnrollmentUpdateHandler again; a
-                // call without a matching unsubscribe leaves duplicate handlers that run once per
-                // subscription.
+                // Each call subscribes EnrollmentUpdateHandler again; a call without a matching
+                // unsubscribe leaves duplicate handlers that run once per subscription.
+                // EnrollmentCancelHadler is removed first, so it is subscribed once.
                 waitingOnSwipeNumber = 1;
                 m_bInEnrollment = true;
                 // Touch-to-launch status is written with the user read when the presenter was
                 // built, before the session user is read again just below.
                 CEnrollmentDatastore.GetInstance().SetTouchToLaunchStatus(m_strUserName, m_strDomain, 1);
+                view.m_guiStatus -= new GUIStatus(EnrollmentCancelHadler);
                 view.m_guiStatus += new GUIStatus(EnrollmentCancelHadler);
                 view.ShowFingerImage(fingerType);
                 view.ShowWaitingForFirstSwipe();
@@ -625,6 +626,7 @@ namespace TrueSuite.FPR
                 {
                     m_objLogger.Trace("Exiting DeleteUserData()" + e.Message);
                 }
+                throw;
             }
             finally
             {

@@ -78,10 +78,10 @@ namespace TrueSuite.FPR
 
             // A new handler is added on each call and the callback removes itself, so each
             // verification gets one handler.
+            this.m_UserVerified = false;
             CAuthenticationModule.GetInstance().VerificationUpdateForFPR+=new VerificationForFPRDelegate(VerificationForFPREventHandler);
             CAuthenticationModule.GetInstance().VerifyUserForFPR(strUserName, strDomainName);
-                // m_UserVerified is never reset, so once true on this instance later calls return
-                // true.
+                // m_UserVerified is reset above, so only this call's callback can make it true.
                 if (this.m_UserVerified)
                 {
                     return (true);
@@ -98,6 +98,7 @@ namespace TrueSuite.FPR
                 this.m_objLogger.Trace("Inside IsUserVerified, before calling CAuthenticationModule.GetInstance().VerifyUserForLock ");
             }
 
+            this.m_UserLockVerified = false;
             CAuthenticationModule.GetInstance().VerificationUpdateForLock += new VerificationForLockDelegate(VerificationForLockEventHandler);
             CAuthenticationModule.GetInstance().VerifyUserForLock(strUserName, strDomainName);
             if (this.m_UserLockVerified)
@@ -110,7 +111,8 @@ namespace TrueSuite.FPR
         }
 
         /// <summary>
-        /// Code 1 verifies and -1 rejects; -2 and other codes leave the earlier result unchanged.
+        /// Code 1 verifies and -1 rejects; -2 and other codes leave the flag as the caller reset it,
+        /// false.
         /// </summary>
         private void VerificationForFPREventHandler(int intAuthenticationCode)
         {

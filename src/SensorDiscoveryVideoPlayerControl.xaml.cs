@@ -53,9 +53,10 @@ namespace TrueSuite.FPR
                 try
                 {
                     RegistryKey key = Registry.LocalMachine;
-                    RegistryKey rk = key.OpenSubKey("Software").OpenSubKey(@"Microsoft\MediaPlayer\PlayerUpgrade");
+                    RegistryKey rk = key.OpenSubKey(@"Software\Microsoft\MediaPlayer\PlayerUpgrade");
                     string sResult;
                     sResult = (string)rk.GetValue("PlayerVersion");
+                    rk.Close();
 
                     if (sResult != null)
                     {
@@ -108,8 +109,8 @@ namespace TrueSuite.FPR
         }
         /// <summary>
         /// With a capable player, the video restarts from the beginning only while the control is
-        /// visible and FindSensorControl.m_bInFirstPage is 1. Otherwise the video element is shown
-        /// without restarting. Older players get the static image instead.
+        /// visible and FindSensorControl.m_bInFirstPage is 1. Otherwise the play-button image is
+        /// shown. Older players get the static image instead.
         /// </summary>
         private void StackPanel_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -143,8 +144,8 @@ namespace TrueSuite.FPR
                             myMediaElement.Stop();
                             myMediaElement.Resources.Clear();
                         }
-                        myImage.Visibility = Visibility.Hidden;
-                        myMediaElement.Visibility = Visibility.Visible;
+                        myImage.Visibility = Visibility.Visible;
+                        myMediaElement.Visibility = Visibility.Hidden;
                     }
                     catch (Exception )
                     { ;}

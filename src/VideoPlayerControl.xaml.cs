@@ -44,7 +44,9 @@ namespace TrueSuite.FPR
                     {
                         // Any missing key or value, or a non-numeric major part, throws here and
                         // is caught below, which falls through to returning true.
-                        string res = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Microsoft\\MediaPlayer\\PlayerUpgrade").GetValue("PlayerVersion");
+                        Microsoft.Win32.RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\MediaPlayer\\PlayerUpgrade");
+                        string res = (string)rKey.GetValue("PlayerVersion");
+                        rKey.Close();
                         if (res != null)
                         {
                             int commaPosition = 0;
@@ -56,10 +58,8 @@ namespace TrueSuite.FPR
                             if (commaPosition <= 0 || commaPosition > res.Length - 1)
                             {
                                 commaPosition = res.IndexOf('.');
-                                // A dot at position 0 means no major digits at all; -1 (no dot)
-                                // also passes this check and makes Substring throw, which the
-                                // catch turns into true.
-                                if (commaPosition == 0 || commaPosition > res.Length - 1)
+                                // A dot at position 0 or no dot (-1) means no major digits at all.
+                                if (commaPosition <= 0 || commaPosition > res.Length - 1)
                                 {
                                     return false;
                                 }
@@ -115,8 +115,7 @@ namespace TrueSuite.FPR
                 
 
                 // The video starts only when the control becomes visible and the finder page state
-                // equals 2; every other visibility change leaves the player shown without starting
-                // playback.
+                // equals 2; every other visibility change shows the play button instead.
                 if (this.IsVisible && FindSensorControl.m_bInFirstPage == 2)
                 {
                     try
@@ -153,9 +152,9 @@ namespace TrueSuite.FPR
                             myMediaElement.Resources.Clear();
                         }
 
-                        myImage.Visibility = Visibility.Hidden;
+                        myImage.Visibility = Visibility.Visible;
 
-                        myMediaElement.Visibility = Visibility.Visible;
+                        myMediaElement.Visibility = Visibility.Hidden;
                     }
                     catch (Exception)
                     {

@@ -62,11 +62,9 @@ namespace TrueSuite.FPR
             {
                 try
                 {
-                    string mediaVersion = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software")
-                                                                                .OpenSubKey("Microsoft")
-                                                                                .OpenSubKey("MediaPlayer")
-                                                                                .OpenSubKey("PlayerUpgrade")
-                                                                                .GetValue("PlayerVersion");
+                    Microsoft.Win32.RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\MediaPlayer\\PlayerUpgrade");
+                    string mediaVersion = (string)rKey.GetValue("PlayerVersion");
+                    rKey.Close();
                     if (mediaVersion != null)
                     {
                         int firstIndex = 0;
@@ -128,7 +126,7 @@ namespace TrueSuite.FPR
             {
                 if (IsUserEnrolled())
                 {
-                    if (this.Visibility == Visibility.Visible)
+                    if (this.IsVisible)
                     {
                         myImage.Visibility = Visibility.Visible;
                         myMediaElement.Visibility = Visibility.Hidden;
@@ -136,7 +134,7 @@ namespace TrueSuite.FPR
                 }
                 else
                 {
-                    if (this.Visibility == Visibility.Visible)
+                    if (this.IsVisible)
                     {
                         try
                         {

@@ -121,11 +121,12 @@ namespace TrueSuite.FPR
         }
 
         /// <summary>
-        /// Nothing else in this class unregisters; unregistration happens only at finalization.
+        /// Unregisters while the handle is still valid, when it is destroyed, as on Dispose.
         /// </summary>
-        ~WindowsSessionMessageHandler()
+        protected override void OnHandleDestroyed(EventArgs e)
         {
             WTSUnRegisterSessionNotification(this.Handle);
+            base.OnHandleDestroyed(e);
         }
     }
 }

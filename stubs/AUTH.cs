@@ -1,5 +1,6 @@
 // Stand-in for the suite's fingerprint verification module (namespace TrueSuite.AUTH). A swipe on the
-// simulated sensor of TrueSuite.OAE.Stub matches when the user has an enrolled finger.
+// simulated sensor of TrueSuite.OAE.Stub matches when the user has an enrolled finger; a closed sensor
+// takes no swipe.
 using System;
 using TrueSuite.ENRL;
 using TrueSuite.OAE.Stub;
@@ -7,7 +8,7 @@ using TrueSuite.OAE.Stub;
 namespace TrueSuite.AUTH
 {
     /// <summary>
-    /// code: 1 verified, -1 rejected.
+    /// code: 1 verified, -1 rejected, -2 no swipe taken (the sensor is closed).
     /// </summary>
     public delegate void VerificationForFPRDelegate(int code);
     public delegate void VerificationForLockDelegate(int code);
@@ -60,7 +61,8 @@ namespace TrueSuite.AUTH
         {
             m_bVerifying = true;
             int[] ids;
-            int code = (CEnrollmentModule.GetInstance().GetEnrolledFingerIDs(user, domain, out ids) > 0) ? 1 : -1;
+            int code = !CEnrollmentModule.GetInstance().IsSensorConnected() ? -2
+                : (CEnrollmentModule.GetInstance().GetEnrolledFingerIDs(user, domain, out ids) > 0) ? 1 : -1;
             m_bVerifying = false;
             return code;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using TrueSuite.ENRL;
+using TrueSuite.OAE.Stub;
 using Xunit;
 
 namespace TrueSuite.FPR.Tests
@@ -80,9 +81,18 @@ namespace TrueSuite.FPR.Tests
                 Assert.True(new InitialSetup().IsUserVerifiedForLock(enrolled, Domain));
                 Assert.False(new InitialSetup().IsUserVerified(stranger, Domain));
                 Assert.False(new InitialSetup().IsUserVerifiedForLock(stranger, Domain));
+
+                // A verification that takes no swipe fails, even after an earlier one passed.
+                InitialSetup setup = new InitialSetup();
+                Assert.True(setup.IsUserVerified(enrolled, Domain));
+                Assert.True(setup.IsUserVerifiedForLock(enrolled, Domain));
+                COAEStub.GetInstance().WBFCloseSystem();
+                Assert.False(setup.IsUserVerified(enrolled, Domain));
+                Assert.False(setup.IsUserVerifiedForLock(enrolled, Domain));
             }
             finally
             {
+                COAEStub.GetInstance().WBFInitializeSystem();
                 CEnrollmentModule.GetInstance().DeleteEnrolledUser(enrolled, Domain);
             }
         }
