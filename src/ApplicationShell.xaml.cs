@@ -658,11 +658,6 @@ namespace TrueSuite.FPR
                     }
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new DoLockApp(LockApp));
                 }
-
-                // Any exception above skips these two lines; the catch runs them instead, so the
-                // lock stays armed.
-                AutoLock.m_settings.IsLockAppStatus = false;
-                AutoLock.RestartTimer();
             }
             catch (Exception ex)
             {
@@ -670,11 +665,13 @@ namespace TrueSuite.FPR
                 {
                     m_objLogger.Error("Exception Occured in LockOffTimer_Event(): " + ex.Message);
                 }
-                AutoLock.m_settings.IsLockAppStatus = false;
-                AutoLock.RestartTimer();
             }
             finally
             {
+                // Run in finally, so an exception above does not leave the lock status set and the
+                // timer stopped.
+                AutoLock.m_settings.IsLockAppStatus = false;
+                AutoLock.RestartTimer();
                 if (m_objLogger != null)
                 {
                     m_objLogger.Trace("Exiting LockOffTimer_Event()");
