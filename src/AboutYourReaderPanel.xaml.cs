@@ -95,16 +95,16 @@ namespace TrueSuite.FPR
             WarningInAbout.SetString(FingerprintStringResources.IDS_ABORT);
             // The text is the localized version label followed directly by the file version, with
             // no separator added here.
-            StringBuilder nWord = new StringBuilder(50);
-            nWord.Append(Mui.GetString(FingerprintStringResources.IDS_ABOUT_READER_TXT_VERSION));                       
+            StringBuilder sbVersion = new StringBuilder(50);
+            sbVersion.Append(Mui.GetString(FingerprintStringResources.IDS_ABOUT_READER_TXT_VERSION));                       
 
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             // Reads the file version from the executing assembly's file, not the assembly version;
             // the two can differ.
             FileVersionInfo file = FileVersionInfo.GetVersionInfo(thisExe.Location);
-            nWord.Append(file.FileVersion);
+            sbVersion.Append(file.FileVersion);
 
-            preVersion.Text = nWord.ToString();
+            preVersion.Text = sbVersion.ToString();
 
         }
 

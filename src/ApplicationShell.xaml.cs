@@ -358,11 +358,11 @@ namespace TrueSuite.FPR
             InitialSetup theSetup = new InitialSetup();
             int[] fingerArray;
             int userFingerCount = 0;
-            TrueSuite.TBAUtilities.CLoginUserUtilities winapishell = new TrueSuite.TBAUtilities.CLoginUserUtilities();
-            string strDomain = "";
+            TrueSuite.TBAUtilities.CLoginUserUtilities objLogin = new TrueSuite.TBAUtilities.CLoginUserUtilities();
             string strUserName = "";
-            winapishell.GetSessionUser(ref strDomain, ref strUserName);
-            if (theSetup.IsEnrolledUser(strDomain, strUserName, out fingerArray, out userFingerCount))
+            string strDomain = "";
+            objLogin.GetSessionUser(ref strUserName, ref strDomain);
+            if (theSetup.IsEnrolledUser(strUserName, strDomain, out fingerArray, out userFingerCount))
                 return true;
 
             return false;
@@ -371,17 +371,17 @@ namespace TrueSuite.FPR
         private bool VerifyLoginUser()
         {
             InitialSetup theSetup = new InitialSetup();
-            TrueSuite.TBAUtilities.CLoginUserUtilities winapishell = new TrueSuite.TBAUtilities.CLoginUserUtilities();
-            string strDomain = "";
+            TrueSuite.TBAUtilities.CLoginUserUtilities objLogin = new TrueSuite.TBAUtilities.CLoginUserUtilities();
             string strUserName = "";
-            winapishell.GetSessionUser(ref strDomain, ref strUserName);
+            string strDomain = "";
+            objLogin.GetSessionUser(ref strUserName, ref strDomain);
             // Users with no enrolled fingers pass without verification.
             if (IsUserEnrolled())
             {
                 // FP-485 - Garbage collect to clean up resources before verification begins.
                 GC.Collect();
 
-                return theSetup.IsUserVerified(strDomain, strUserName);
+                return theSetup.IsUserVerified(strUserName, strDomain);
             }
             return true;
         }
@@ -691,15 +691,15 @@ namespace TrueSuite.FPR
                 }
 
                 InitialSetup theSetup = new InitialSetup();
-                TrueSuite.TBAUtilities.CLoginUserUtilities winapishell = new TrueSuite.TBAUtilities.CLoginUserUtilities();
+                TrueSuite.TBAUtilities.CLoginUserUtilities objLogin = new TrueSuite.TBAUtilities.CLoginUserUtilities();
                 int[] fingerArray;
                 int userFingerCount = 0;
-                string strDomain = "";
                 string strUserName = "";
-                winapishell.GetSessionUser(ref strDomain, ref strUserName);
+                string strDomain = "";
+                objLogin.GetSessionUser(ref strUserName, ref strDomain);
 
                 // Unenrolled users cannot verify, so nothing is closed or hidden for them.
-                if (theSetup.IsEnrolledUser(strDomain, strUserName, out fingerArray, out userFingerCount))
+                if (theSetup.IsEnrolledUser(strUserName, strDomain, out fingerArray, out userFingerCount))
                 {
                     // The Forms parent window must be closed before hiding, or its modal dialog
                     // would stay usable while the app is locked.
@@ -761,7 +761,7 @@ namespace TrueSuite.FPR
                     // The window stays hidden while the user verifies again. If verification
                     // fails, the whole shell closes instead of being shown.
                     Hide();
-                    if (theSetup.IsUserVerifiedForLock(strDomain, strUserName))
+                    if (theSetup.IsUserVerifiedForLock(strUserName, strDomain))
                     {
                         if (m_objLogger != null)
                         {

@@ -570,11 +570,11 @@ namespace TrueSuite.FPR
             bool bSuccess = false;
             try
             {
-                int[] intFoners;
-                int intFingerCount = CEnrollmentModule.GetInstance().GetEnrolledFingerIDs(m_strUserName, m_strDomain, out intFoners);
+                int[] intFingerIDs;
+                int intFingerCount = CEnrollmentModule.GetInstance().GetEnrolledFingerIDs(m_strUserName, m_strDomain, out intFingerIDs);
                 if (intFingerCount == 1)
                 {
-                    if (intFoners[0] == fingerType)
+                    if (intFingerIDs[0] == fingerType)
                     {
                         DeleteUserData();
                         bSuccess = true;
@@ -647,8 +647,8 @@ namespace TrueSuite.FPR
             int intFingerCount = 0;
             try
             {
-                int[] intFoners;
-                intFingerCount = CEnrollmentModule.GetInstance().GetEnrolledFingerIDs(m_strUserName, m_strDomain, out intFoners);
+                int[] intFingerIDs;
+                intFingerCount = CEnrollmentModule.GetInstance().GetEnrolledFingerIDs(m_strUserName, m_strDomain, out intFingerIDs);
                 
             }
             catch (Exception e)

@@ -14,7 +14,7 @@ namespace TrueSuite.FPR
         /// <summary>
         /// 1 while the first page is showing; the Yes button sets it to 2.
         /// </summary>
-        public static int m_bInFirstPage = 1;
+        public static int m_intCurrentPage = 1;
 
         public static ApplicationShell shell;
         public FindSensorControl()
@@ -72,7 +72,7 @@ namespace TrueSuite.FPR
         /// </summary>
         private void btnButtonYes1(object sender, RoutedEventArgs e)
         {
-            m_bInFirstPage = 2;
+            m_intCurrentPage = 2;
             InitialSetup pInitializeSetup = new InitialSetup();
             int[] lstFingerIds;
             int intEnrolledFingerCount = 0;

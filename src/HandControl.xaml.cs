@@ -81,15 +81,15 @@ namespace TrueSuite.FPR
                 int[] EnrolledFinger;
                 int intEnrolledFingerCount = 0;
 
-                CLoginUserUtilities m_objCLoginUserUtilities = new CLoginUserUtilities();
-                string strDomain = "";
+                CLoginUserUtilities objLogin = new CLoginUserUtilities();
                 string strUser = "";
+                string strDomain = "";
 
-                m_objCLoginUserUtilities.GetSessionUser(ref strDomain, ref strUser);
+                objLogin.GetSessionUser(ref strUser, ref strDomain);
 
                 // The enrolled fingers of the current session user are read once at construction
                 // so the hand shows them before any sensor event arrives.
-                ApplicationController.Current.EnrolledUser = initialSetup.IsEnrolledUser(strDomain, strUser, out EnrolledFinger, out intEnrolledFingerCount);
+                ApplicationController.Current.EnrolledUser = initialSetup.IsEnrolledUser(strUser, strDomain, out EnrolledFinger, out intEnrolledFingerCount);
 
                 if (m_objLogger != null)
                 {
@@ -121,13 +121,13 @@ namespace TrueSuite.FPR
                 InitialSetup initialSetup = new InitialSetup();
                 int[] EnrolledFinger;
                 int intEnrolledFingerCount = 0;
-                CLoginUserUtilities m_objCLoginUserUtilities = new CLoginUserUtilities();
-                string strDomain = "";
+                CLoginUserUtilities objLogin = new CLoginUserUtilities();
                 string strUser = "";
+                string strDomain = "";
 
-                m_objCLoginUserUtilities.GetSessionUser(ref strDomain, ref strUser);
+                objLogin.GetSessionUser(ref strUser, ref strDomain);
 
-                ApplicationController.Current.EnrolledUser = initialSetup.IsEnrolledUser(strDomain, strUser, out EnrolledFinger, out intEnrolledFingerCount);
+                ApplicationController.Current.EnrolledUser = initialSetup.IsEnrolledUser(strUser, strDomain, out EnrolledFinger, out intEnrolledFingerCount);
 
                 if (m_objLogger != null)
                 {

@@ -13,7 +13,7 @@ namespace TrueSuite.FPR
     {
         /// <summary>
         /// Tutorial page of the wizard; the Start and other button only set
-        /// FindSensorControl.m_bInFirstPage, which other pages read to know where the user came
+        /// FindSensorControl.m_intCurrentPage, which other pages read to know where the user came
         /// from.
         /// </summary>
         public HowToSwipeControl()
@@ -30,7 +30,7 @@ namespace TrueSuite.FPR
         {
             // Value 3 must be set before ShowEnrollmentControls so the enrollment controls see it
             // when they are shown.
-            FindSensorControl.m_bInFirstPage = 3;
+            FindSensorControl.m_intCurrentPage = 3;
             ((ApplicationShell)Application.Current.MainWindow).ShowEnrollmentControls();
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -81,7 +81,7 @@ namespace TrueSuite.FPR
         {
             // Setting the value back to 1 without navigating leaves the switch of page to whatever
             // else handles this click.
-            FindSensorControl.m_bInFirstPage = 1;
+            FindSensorControl.m_intCurrentPage = 1;
         }
         #endregion
 

@@ -15,7 +15,7 @@ namespace TrueSuite.FPR
         /// Backing field for m_status. It is invoked without a null check, so a handler must be
         /// attached before the user can press OK or Cancel or close the window.
         /// </summary>
-        private PasswordStatus bw;
+        private PasswordStatus m_passwordStatus;
         private NLog.Logger m_objLogger;
 
         #region initialize
@@ -106,7 +106,7 @@ namespace TrueSuite.FPR
                 GC.Collect();
                 if (!m_bOk)
                 {
-                    bw(false, "");
+                    m_passwordStatus(false, "");
                     Close();
                 }
             }
@@ -125,8 +125,8 @@ namespace TrueSuite.FPR
         
         #region events
         public event PasswordStatus m_status {
-            add { bw += value; }
-            remove { bw -= value; }
+            add { m_passwordStatus += value; }
+            remove { m_passwordStatus -= value; }
         }
         /// <summary>
         /// Checks run in this order: boxes match, boxes not empty, then verification against
@@ -146,9 +146,7 @@ namespace TrueSuite.FPR
             if (m_objLogger != null)
                 m_objLogger.Trace("Inside btnOk_Click");
             int retval = -1;
-            // IsPasswordMisMatch returns true when the two boxes match, so false here means they
-            // differ.
-            if (IsPasswordMisMatch() == false)
+            if (IsPasswordMatch() == false)
             {
                 if (m_objLogger != null) m_objLogger.Trace("mismatched password");
                 lblError.Text = Mui.GetString((int)MUIStringList.IDS_PASSWORD_MISMATCH);
@@ -189,7 +187,7 @@ namespace TrueSuite.FPR
                             {
                                 // m_bOk must be set before Close, or the Closed handler would also
                                 // report failure. Subscribers receive the password as plain text.
-                                bw(true, txtPassword.Password);
+                                m_passwordStatus(true, txtPassword.Password);
                                 m_bOk = true;
                                 this.Close();
                             }
@@ -219,7 +217,7 @@ namespace TrueSuite.FPR
         /// <summary>
         /// Ordinal, case-sensitive comparison. Two empty boxes count as matching.
         /// </summary>
-        private bool IsPasswordMisMatch()
+        private bool IsPasswordMatch()
         {
             if (txtPassword.Password.Equals(txtConfirmpassword.Password))
                 return true;
@@ -270,7 +268,7 @@ namespace TrueSuite.FPR
         /// </summary>
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            bw(false, "");
+            m_passwordStatus(false, "");
             this.Close();
         }
         #endregion

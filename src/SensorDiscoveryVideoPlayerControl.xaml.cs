@@ -109,7 +109,7 @@ namespace TrueSuite.FPR
         }
         /// <summary>
         /// With a capable player, the video restarts from the beginning only while the control is
-        /// visible and FindSensorControl.m_bInFirstPage is 1. Otherwise the play-button image is
+        /// visible and FindSensorControl.m_intCurrentPage is 1. Otherwise the play-button image is
         /// shown. Older players get the static image instead.
         /// </summary>
         private void StackPanel_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -118,7 +118,7 @@ namespace TrueSuite.FPR
             if (CheckMediaPlay10())//wmp10
             {
                 if (m_objLogger != null) this.m_objLogger.Trace(this.Visibility.ToString());
-                if (UserControl.IsVisible && FindSensorControl.m_bInFirstPage == 1)
+                if (UserControl.IsVisible && FindSensorControl.m_intCurrentPage == 1)
                 {
                     try
                     {

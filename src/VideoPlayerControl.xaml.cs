@@ -116,7 +116,7 @@ namespace TrueSuite.FPR
 
                 // The video starts only when the control becomes visible and the finder page state
                 // equals 2; every other visibility change shows the play button instead.
-                if (this.IsVisible && FindSensorControl.m_bInFirstPage == 2)
+                if (this.IsVisible && FindSensorControl.m_intCurrentPage == 2)
                 {
                     try
                     {

@@ -32,16 +32,16 @@ namespace TrueSuite.FPR
         private bool IsUserEnrolled()
         {
             InitialSetup initSetup = new InitialSetup();
-            int[] intFonerList;
-            int intFinerCount = 0;
+            int[] lstFingerIDs;
+            int intFingerCount = 0;
             CLoginUserUtilities objUtil;
             string strUserName = "";
             string strDomain = "";
             objUtil = new CLoginUserUtilities();
             objUtil.GetSessionUser(ref strUserName, ref strDomain);
 
-            initSetup.IsEnrolledUser(strUserName, strDomain, out intFonerList, out intFinerCount);
-            if (intFinerCount > 0)
+            initSetup.IsEnrolledUser(strUserName, strDomain, out lstFingerIDs, out intFingerCount);
+            if (intFingerCount > 0)
             {
                 return true;
             }
