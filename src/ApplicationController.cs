@@ -162,7 +162,7 @@ namespace TrueSuite.FPR
                     if (!InitialSetup.SensorConnected())
                     {
                         TrueSuiteMessageBox message = new TrueSuiteMessageBox();
-                        message.ShowMyDialog(Mui.GetString(219), 0);
+                        message.ShowMyDialog(Mui.GetString(219), (int)eMessageBoxButtons.OK);
                         return false;
                     }
                     else
@@ -183,7 +183,7 @@ namespace TrueSuite.FPR
                                     if (bIsPertinaxAndNewFlash)
                                     {
                                         TrueSuiteMessageBox message = new TrueSuiteMessageBox();
-                                        if (message.ShowMyDialog(Mui.GetString(489), 1))
+                                        if (message.ShowMyDialog(Mui.GetString(489), (int)eMessageBoxButtons.OKCancel))
                                         {
                                             // Enrollment continues after the flash attempt whether
                                             // or not the user accepted it.
@@ -392,7 +392,7 @@ namespace TrueSuite.FPR
 
                         }
 
-                        dialog.ShowMyDialog(sString, 0);
+                        dialog.ShowMyDialog(sString, (int)eMessageBoxButtons.OK);
                         dialog.Close();
                         return false;
                     }
@@ -409,7 +409,7 @@ namespace TrueSuite.FPR
                        if (s == null || s == "")
                            s = "Fingerprint log on to windows with fingerprints is disabled.\r\nTo enable it, change biometric settings in Biometric Devices";
 
-                       dialog.ShowMyDialog(s, 0);
+                       dialog.ShowMyDialog(s, (int)eMessageBoxButtons.OK);
                        dialog.Close();
                        // For local users a disabled fingerprint logon only warns; enrollment still
                        // proceeds.

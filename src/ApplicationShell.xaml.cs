@@ -812,7 +812,7 @@ namespace TrueSuite.FPR
                 {
                     ApplicationController.Current.PopupAlarm = false;
                     TrueSuiteMessageBox myDialog = new TrueSuiteMessageBox();
-                    myDialog.ShowMyDialog(Mui.GetString(455), 0);
+                    myDialog.ShowMyDialog(Mui.GetString(455), (int)eMessageBoxButtons.OK);
                     myDialog.Close();
                 }
             }

@@ -878,7 +878,7 @@ namespace TrueSuite.FPR
                     {
                         ApplicationController.Current.PopupAlarm = false;
                         TrueSuiteMessageBox popup = new TrueSuiteMessageBox();
-                        popup.ShowMyDialog(Mui.GetString(455), 0); //Please ensure that you disable your active alarm and close any application it triggers (e.g. Outlook). Your alarm will sound at the time you have previously indicated. 
+                        popup.ShowMyDialog(Mui.GetString(455), (int)eMessageBoxButtons.OK); //Please ensure that you disable your active alarm and close any application it triggers (e.g. Outlook). Your alarm will sound at the time you have previously indicated. 
                         popup.Close();
                     }
                 }

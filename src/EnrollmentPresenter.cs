@@ -409,7 +409,7 @@ namespace TrueSuite.FPR
                 CEnrollmentModule.GetInstance().EnrollmentUpdateEvent -= new CEnrollmentModule.EnrollmentUpdateDelegate(EnrollmentUpdateHandler);
 
                 TrueSuiteMessageBox objMsgBox = new TrueSuiteMessageBox();
-                bool result = objMsgBox.ShowMyDialog(Mui.GetString(372), 1);
+                bool result = objMsgBox.ShowMyDialog(Mui.GetString(372), (int)eMessageBoxButtons.OKCancel);
                 if (result == true)
                 {
                     CEnrollmentModule.GetInstance().EnrollmentUpdateEvent += new CEnrollmentModule.EnrollmentUpdateDelegate(EnrollmentUpdateHandler);

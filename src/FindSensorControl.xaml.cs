@@ -156,7 +156,7 @@ namespace TrueSuite.FPR
                             {
                                 TrueSuiteMessageBox message = new TrueSuiteMessageBox();
                                 string sString = TBAUtilities.Mui.GetString(489);
-                                if (message.ShowMyDialog(sString, 1))
+                                if (message.ShowMyDialog(sString, (int)eMessageBoxButtons.OKCancel))
                                 {
                                     COAEStub.GetInstance().RecoverySensorFlash();
                                 }
