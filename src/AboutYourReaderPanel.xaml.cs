@@ -75,7 +75,7 @@ namespace TrueSuite.FPR
 
 
 
-        #region "Event#s"
+        #region "Events"
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {

@@ -138,11 +138,8 @@ namespace TrueSuite.FPR
 
         private bool IsSensorConnected()
         {
-            bool gbSensorConnected = false;
             //Is Sensor Connected
-            gbSensorConnected = InitialSetup.SensorConnected();
-
-            return gbSensorConnected;
+            return InitialSetup.SensorConnected();
         }
 
         public bool CheckMediaPlay10()

@@ -232,8 +232,7 @@ namespace TrueSuite.FPR
             EnrollmentPresenter.IsInEnrollment = false;
             // Assumes InitializeShell or BeginEnrollment has already created the presenter;
             // otherwise m_Presenter is null here.
-            Boolean bRetVal = this.m_Presenter.RemoveFinger(fingerType);
-            return (bRetVal);
+            return this.m_Presenter.RemoveFinger(fingerType);
         }
 
         /// <summary>

@@ -339,17 +339,17 @@ namespace TrueSuite.FPR
 
             // Each call adds another set of activity handlers; the Closing handler removes one
             // set. Any mouse or key activity restarts the lock timer.
-            MouseLeftButtonDown += (MouseButtonEventHandler)MouseLeftButtonDown_Event;
-            MouseMove += (MouseEventHandler)MouseMove_Event;
-            MouseRightButtonDown += (MouseButtonEventHandler)MouseRightButtonDown_Event;
-            KeyUp += (KeyEventHandler)App_KeyUp;
+            MouseLeftButtonDown += MouseLeftButtonDown_Event;
+            MouseMove += MouseMove_Event;
+            MouseRightButtonDown += MouseRightButtonDown_Event;
+            KeyUp += App_KeyUp;
             Closing +=
                 (e, i) =>
                     {
-                        MouseLeftButtonDown -= (MouseButtonEventHandler)MouseLeftButtonDown_Event;
-                        MouseMove -= (MouseEventHandler)MouseMove_Event;
-                        MouseRightButtonDown -= (MouseButtonEventHandler)MouseRightButtonDown_Event;
-                        KeyUp -= (KeyEventHandler)App_KeyUp;
+                        MouseLeftButtonDown -= MouseLeftButtonDown_Event;
+                        MouseMove -= MouseMove_Event;
+                        MouseRightButtonDown -= MouseRightButtonDown_Event;
+                        KeyUp -= App_KeyUp;
                     };
         }
 

@@ -106,7 +106,7 @@ namespace TrueSuite.FPR
                     }
                     else
                     {
-                        return false; ;
+                        return false;
                     }
                 }
                 catch(Exception )
