@@ -169,7 +169,7 @@ namespace TrueSuite.FPR
                     m_objLogger.Trace("After IsPasswordIncorrect: retVal = " + retval);
                 switch (retval)
                 {
-                    case 0:  //success
+                    case (int)enmPasswordVerificationCode.enm_PASSWORD_VERIFICATION_SUCCESS:
                         {
                             if (m_objLogger != null)
                                 m_objLogger.Trace("Authentication Success");
@@ -193,7 +193,7 @@ namespace TrueSuite.FPR
                             }
                             break;
                         }
-                    case 1909: //locked out
+                    case (int)enmPasswordVerificationCode.enm_PASSWORD_VERIFICATION_ACCOUNT_LOCKED_OUT:
                         lblError.Text = Mui.GetString((int)MUIStringList.IDS_ACCOUNTLOCKEDOUT);
                         if (m_objLogger != null)
                             this.m_objLogger.Trace("Account Locked out");
