@@ -289,8 +289,6 @@ namespace TrueSuite.FPR
                     m_SuccEnrlTimer.Start();
                     m_SuccEnrlTimer.Enabled = true;
                 }
-
-                ApplicationController.Current.EnrolledUser = true;
             }
             catch (Exception e)
             {
