@@ -78,12 +78,12 @@ namespace TrueSuite.SharedResources
         }
 
         /// <summary>
-        /// Shows message with OK, and Cancel too when buttons is 1; true when OK was pressed.
+        /// Shows message with OK, and Cancel too when buttons is OKCancel; true when OK was pressed.
         /// </summary>
         public bool ShowMyDialog(string message, int buttons)
         {
             m_txtMessage.Text = message;
-            m_btnCancel.Visibility = (buttons == 1) ? Visibility.Visible : Visibility.Collapsed;
+            m_btnCancel.Visibility = (buttons == (int)eMessageBoxButtons.OKCancel) ? Visibility.Visible : Visibility.Collapsed;
             return ShowDialog() == true;
         }
     }
